@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using SkyConsole;
 using SkyConsole.Controller;
 using SkyConsole.Model;
 using SkyConsole.Utils;
@@ -56,6 +57,7 @@ public class ConsoleTests
         view.Panel = new GameObject("Panel");
         view.LogText = new GameObject("Log").AddComponent<Text>();
         view.SelectedObjectText = new GameObject("Selected").AddComponent<Text>();
+        view.CommandInput = new GameObject("Input").AddComponent<InputField>();
         var state = new ConsoleState();
         SC.Log = state.Log;
         TextWriter stderr = Console.Error;
@@ -143,5 +145,19 @@ public class ConsoleTests
         console.SelectObjectUnderClick(new Vector3(30, 0, 0));
         Assert.Null(console.State.SelectedObject);
         Assert.Equal("", view.SelectedObjectText.text);
+    }
+
+    [Fact]
+    public void ConsoleBehaviourStartsTheConsoleAndHandsItInput()
+    {
+        view.Panel.SetActive(false);
+        view.gameObject.AddComponent<ConsoleBehaviour>();
+        Input.KeysDown.Add(KeyCode.BackQuote);
+        view.gameObject.SendMessage("Update");
+        Input.KeysDown.Clear();
+        Assert.True(view.Panel.activeSelf);
+
+        view.CommandInput.onEndEdit.Invoke("add 1 2");
+        Assert.EndsWith(">add 1 2\n3", view.LogText.text);
     }
 }

@@ -29,7 +29,6 @@ public class LeanPoolTests
         var pool = new LeanPool();
         pool.init(items);
 
-        // A and C start active, so only B is retrieved before the pool is full.
         Assert.Same(items[1], pool.retrieve());
         Assert.Same(items[1], pool.retrieve());
 

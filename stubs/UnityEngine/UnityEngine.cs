@@ -101,9 +101,7 @@ namespace UnityEngine
         public Vector3 origin;
     }
 
-    /// <summary>
-    /// Orthographic, looking along +z; one screen pixel is one world unit from the camera's position.
-    /// </summary>
+    // Orthographic, looking along +z: one screen pixel is one world unit.
     public class Camera : Component
     {
         private static readonly List<Camera> all = new List<Camera>();
@@ -119,9 +117,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>
-    /// A box of the given size centred on its transform's position.
-    /// </summary>
+    // A box of the given size centred on its position.
     public class Collider : Component
     {
         internal static readonly List<Collider> all = new List<Collider>();
@@ -138,9 +134,7 @@ namespace UnityEngine
 
     public static class Physics
     {
-        /// <summary>
-        /// Rays run along +z, as the camera casts them.
-        /// </summary>
+        // Rays run along +z, as the camera casts them.
         public static RaycastHit[] RaycastAll(Ray ray)
         {
             Vector3 o = ray.origin;
@@ -159,9 +153,7 @@ namespace UnityEngine
         BackQuote
     }
 
-    /// <summary>
-    /// This frame's input, set by the host before it sends the frame's Update.
-    /// </summary>
+    // This frame's input, set by the host.
     public static class Input
     {
         public static readonly HashSet<KeyCode> KeysDown = new HashSet<KeyCode>();

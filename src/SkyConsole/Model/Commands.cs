@@ -34,9 +34,7 @@ namespace SkyConsole.Model
         }
     }
 
-    /// <summary>
-    /// A command made from a delegate, so that a provider hands out commands without writing handler classes.
-    /// </summary>
+    // A command made from a delegate, so that providers need no handler classes.
     public class ConsoleCommandHandler : IConsoleCommandHandler
     {
         public string Alias { get; }
@@ -62,9 +60,7 @@ namespace SkyConsole.Model
     {
         public readonly List<IConsoleCommandHandler> Handlers = new List<IConsoleCommandHandler>();
 
-        /// <summary>
-        /// Null objectTypes means no object is selected, so only handlers with no ObjectType match.
-        /// </summary>
+        // Null objectTypes: nothing is selected, so only handlers with no ObjectType match.
         public IConsoleCommandHandler FindHandler(string alias, int valuesCount, Type[] objectTypes)
         {
             return Handlers.FirstOrDefault(h => h.Alias == alias
