@@ -32,6 +32,10 @@ public class LeanPoolTests
         Assert.Same(items[1], pool.retrieve());
         Assert.Same(items[1], pool.retrieve());
 
+        var allActive = new LeanPool();
+        allActive.init(new[] { items[0] });
+        Assert.Null(allActive.retrieve());
+
         var noQueue = new LeanPool();
         noQueue.init(new GameObject("Bullet"), 1, null, false);
         Assert.NotNull(noQueue.retrieve());

@@ -61,9 +61,9 @@ namespace DentedPixel{
 					return go;
 				}
 			}
-			// With every item active, the oldest queued item is handed out again while still
+			// With every item active, the oldest queued item (if any) is handed out again while still
 			// active and moved to the back of the queue.
-			if (oldestItems!=null){
+			if (oldestItems!=null && oldestItems.Count>0){
 				GameObject go = oldestItems.Dequeue();
 				oldestItems.Enqueue(go);
 				return go;
