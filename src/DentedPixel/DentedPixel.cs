@@ -16,7 +16,7 @@ namespace DentedPixel{
 			if(retrieveOldestItems)
 				oldestItems = new Queue<GameObject>();
 			for (int i = 0; i < array.Length; i++) {
-				GameObject go = UnityEngine.Object.Instantiate(prefab, parent) as GameObject;
+				GameObject go = UnityEngine.Object.Instantiate(prefab, parent);
 				go.SetActive(false);
 				array[i] = go;
 			}
