@@ -62,8 +62,7 @@ namespace SkyConsole.Controller
 
                 try
                 {
-                    var parser = Activator.CreateInstance(t);
-                    parsers.Add((ITypeParser)parser);
+                    parsers.Add((ITypeParser)Activator.CreateInstance(t));
                 }
                 catch (Exception e)
                 {
